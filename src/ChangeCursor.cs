@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ChangeCursor : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        
+    }
+}
