@@ -26,7 +26,7 @@ public class UIFader : MonoBehaviour {
 		group.blocksRaycasts = newVisible;
 	}
 
-	public void FadeIn(bool fadeIn) {
+	public void FadeIn(bool fadeIn = true) {
 		CancelFade();
 
 		currentFade = Fade(fadeIn);

@@ -1,0 +1,24 @@
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts on a cleared scene.</summary>
+public abstract class HostTest
+{
+    protected HostTest()
+    {
+        Host.Reset();
+        Interactable.InteractingAllowed = true;
+    }
+
+    /// <summary>A new object with one component set up, activated.</summary>
+    protected static T Make<T>(string name, params object[] fields) where T : Component
+    {
+        GameObject go = Host.Build(name);
+        T component = Host.Add<T>(go, fields);
+        go.SetActive(true);
+        return component;
+    }
+}
