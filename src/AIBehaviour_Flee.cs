@@ -81,20 +81,19 @@ public class AIBehaviour_Flee : AIBehaviour {
         for (int i = 0; i < maxWallCheckAngle / wallCheckAngle; i++)
         {
             // Left check (positive index indicates left)
-            Vector3 leftFleePoint = transform.forward * wallCheckDistance;
+            Vector3 leftFleePoint = aiPos + transform.forward * wallCheckDistance;
             leftFleePoint.y = aiPos.y;
             Vector3 leftFleePointRotation = Vector3.up * (i + 1) * wallCheckAngle;
-            // The rotated point is discarded, so both side rays use the unrotated forward offset.
-            RotatePointAroundPivot(leftFleePoint, aiPos, leftFleePointRotation);
-            Vector3 leftRaycastDirection = leftFleePoint - aiPos;
+            leftFleePoint = RotatePointAroundPivot(leftFleePoint, aiPos, leftFleePointRotation);
+            Vector3 leftRaycastDirection = (leftFleePoint - aiPos).normalized;
             WallCheckRaycast(aiPos, leftRaycastDirection, Mathf.Infinity, Color.yellow, true);
 
             // Right check (negative index indicates right)
-            Vector3 rightFleePoint = transform.forward * wallCheckDistance;
+            Vector3 rightFleePoint = aiPos + transform.forward * wallCheckDistance;
             rightFleePoint.y = aiPos.y;
             Vector3 rightFleePointRotation = Vector3.up * (i + 1) * -wallCheckAngle;
-            RotatePointAroundPivot(rightFleePoint, aiPos, rightFleePointRotation);
-            Vector3 rightRaycastDirection = rightFleePoint - aiPos;
+            rightFleePoint = RotatePointAroundPivot(rightFleePoint, aiPos, rightFleePointRotation);
+            Vector3 rightRaycastDirection = (rightFleePoint - aiPos).normalized;
             WallCheckRaycast(aiPos, rightRaycastDirection, Mathf.Infinity, Color.yellow, true);
         }
 

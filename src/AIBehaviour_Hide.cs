@@ -160,7 +160,7 @@ public class AIBehaviour_Hide : AIBehaviour {
         ShowDebugLog(name + " navigating to " + randomHidingSpot + ".", LogType.Message);
 
         // Restores the removed spot, placing it at the list end.
-        if (hidingSpots.Count > 1) {
+        if (!hidingSpots.Contains(furthestHidingSpot)) {
             hidingSpots.Add(furthestHidingSpot);
         }
 

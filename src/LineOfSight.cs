@@ -34,8 +34,8 @@ public class LineOfSight : MonoBehaviour {
 
     IEnumerator FindTargetsWithDelay() {
         while(true) {
-            FindVisibleTargets();
             yield return new WaitForSeconds(checkInterval);
+            FindVisibleTargets();
         }
     }
 

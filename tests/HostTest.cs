@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Fungus;
 using UnityEngine;
 using Xunit;
 
@@ -20,5 +22,13 @@ public abstract class HostTest
         T component = Host.Add<T>(go, fields);
         go.SetActive(true);
         return component;
+    }
+
+    /// <summary>A Fungus block whose commands write its name to the log.</summary>
+    protected static BlockReference Block(List<string> log, string name)
+    {
+        Block block = Make<Block>(name);
+        block.CommandList.AddListener(() => log.Add(name));
+        return new BlockReference { block = block };
     }
 }
