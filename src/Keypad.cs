@@ -113,10 +113,8 @@ public class Keypad : MonoBehaviour
     {
         keypadText.text += text;
 
-        // The check fires once the text is one character longer than the count of codeNumbers. It
-        // does not fire at equal length, so the codes compared must be one digit longer than that
-        // list.
-        if (keypadText.text.Length > TheBlockchain.codeNumbers.Count)
+        // The check fires once the text holds as many digits as there are codeNumbers.
+        if (keypadText.text.Length >= TheBlockchain.codeNumbers.Count)
         {
             CheckSuccess();
         }
