@@ -81,6 +81,14 @@ public class BonkLevel
     static BonkieAnimation Animation(bool loop, Sprite frame) =>
         new BonkieAnimation { loop = loop, duration = 0.2f, frames = new[] { frame }, sfx = new AnimationSound[0], frameColliders = new AnimationCollider[0] };
 
+    /// <summary>Draws the hammer and swings it at the NPC.</summary>
+    public void Swing()
+    {
+        Press("Fire1");
+        Press("Fire1");
+        Host.Run(0.5f);
+    }
+
     /// <summary>Presses the button and steps a few frames.</summary>
     public static void Press(string button)
     {

@@ -162,7 +162,13 @@ public class AITests : HostTest
         Host.Run(1f);
         Assert.Equal(new Vector3(0, 0, 20), agent.destination);
         Assert.True(ai.transform.position.z > stoppedAt.z + 1f);
+
+        player.position = ai.transform.position + new Vector3(0, 0, 4);
+        Host.Run(0.25f);
+        Assert.Equal(player.position, agent.destination);
+        Assert.Equal(6f, agent.speed);
         Assert.Single(sfx.playedOneShots);
+        Assert.Single(blocks, "scare");
     }
 
     [Fact]

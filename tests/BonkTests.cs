@@ -46,9 +46,7 @@ public class BonkTests : HostTest
         int eliminated = 0;
         level.npc.EliminatedEvent.AddListener(() => eliminated++);
         level.police.CallThePolice(level.npc.gameObject);
-        BonkLevel.Press("Fire1");
-        BonkLevel.Press("Fire1");
-        Host.Run(0.5f);
+        level.Swing();
         BonkLevel.Press("Fire1");
         Host.Run(0.5f);
 
@@ -60,23 +58,31 @@ public class BonkTests : HostTest
     }
 
     [Fact]
-    public void QuestNPCIsCarriedToTheTrashAndTheQuestIsWon()
+    public void CarriedNPCIsEliminatedAtTheTrash()
     {
-        var level = new BonkLevel();
-        level.police.CallThePolice(level.npc.gameObject);
-        BonkLevel.Press("Fire1");
-        BonkLevel.Press("Fire1");
-        Host.Run(0.5f);
+        var level = new BonkLevel(questNPC: false);
+        Host.Step();
+        level.npc.getTrashed = true;
+        level.Swing();
         Assert.Equal(BonkieHandState.HoldingTrash, level.hand.CurrentHandState);
         Assert.Same(level.npc, level.hand.heldNPC);
-        Assert.False(level.npc.gameObject.activeSelf);
-        Assert.False(level.npc.eliminated);
+        Assert.False(level.npc.gameObject.activeSelf || level.npc.eliminated);
 
         level.MovePlayer(new Vector3(0, 0, 6));
         Assert.True(level.npc.eliminated);
         Assert.Null(level.hand.heldNPC);
         Assert.Equal(BonkieHandState.HandEmpty, level.hand.CurrentHandState);
         Assert.Equal(1, level.trashFeedback.playCount);
+    }
+
+    [Fact]
+    public void EliminatingEveryQuestNPCWinsTheContract()
+    {
+        var level = new BonkLevel();
+        level.police.CallThePolice(level.npc.gameObject);
+        level.Swing();
+        Assert.Same(level.npc, level.hand.heldNPC);
+        level.MovePlayer(new Vector3(0, 0, 6));
 
         Assert.False(level.police.gameObject.activeSelf);
         Assert.False(level.player.enabled);

@@ -71,16 +71,19 @@ namespace UnityEngine
             Input.NextFrame();
             SceneManagement.SceneManager.FinishLoads();
 
-            foreach (MonoBehaviour b in Live().Where(b => !b.started)) { b.started = true; Send(b, "Start"); }
+            foreach (MonoBehaviour b in Live())
+            {
+                if (!b.started && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
+            }
 
             while (fixedTime + Time.fixedDeltaTime <= time + Epsilon)
             {
                 fixedTime += Time.fixedDeltaTime;
-                foreach (MonoBehaviour b in Live().Where(b => b.started)) { Send(b, "FixedUpdate"); }
+                Broadcast("FixedUpdate");
                 Physics.Simulate();
             }
 
-            foreach (MonoBehaviour b in Live().Where(b => b.started)) { Send(b, "Update"); }
+            Broadcast("Update");
             foreach (AI.NavMeshAgent agent in components.OfType<AI.NavMeshAgent>().Where(a => a.isActiveAndEnabled).ToList()) { agent.Move(deltaTime); }
 
             foreach (var timer in timers.Where(t => time + Epsilon >= t.at).ToList())
@@ -90,7 +93,7 @@ namespace UnityEngine
             }
             foreach (Coroutine c in coroutines.Where(c => !c.atEndOfFrame && frameCount >= c.resumeFrame && time + Epsilon >= c.resumeTime && (c.waitingFor == null || c.waitingFor.done)).ToList()) { Advance(c); }
 
-            foreach (MonoBehaviour b in Live().Where(b => b.started)) { Send(b, "LateUpdate"); }
+            Broadcast("LateUpdate");
 
             pastEndOfFrame = true;
             foreach (Coroutine c in coroutines.Where(c => c.atEndOfFrame && frameCount >= c.resumeFrame).ToList()) { Advance(c); }
@@ -100,6 +103,15 @@ namespace UnityEngine
         }
 
         static List<MonoBehaviour> Live() => components.OfType<MonoBehaviour>().Where(b => b.awoken && b.isActiveAndEnabled).ToList();
+
+        /// <summary>To each started behaviour that is still active and enabled when its turn comes.</summary>
+        static void Broadcast(string message)
+        {
+            foreach (MonoBehaviour b in Live())
+            {
+                if (b.started && b.isActiveAndEnabled) { Send(b, message); }
+            }
+        }
 
         internal static void After(float seconds, Action action) => timers.Add((time + seconds, action));
 

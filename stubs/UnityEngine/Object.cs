@@ -28,12 +28,10 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        /// <summary>Destroyed at the end of the frame, or after t seconds.</summary>
-        public static void Destroy(Object obj, float t = 0f)
+        /// <summary>Destroyed at the end of the frame.</summary>
+        public static void Destroy(Object obj)
         {
-            if (obj == null) { return; }
-            if (t > 0f) { Engine.After(t, () => Engine.destroyQueue.Add(obj)); }
-            else { Engine.destroyQueue.Add(obj); }
+            if (obj != null) { Engine.destroyQueue.Add(obj); }
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
@@ -61,8 +59,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -75,7 +71,6 @@ namespace UnityEngine
             foreach (Type type in components.Where(t => !typeof(Transform).IsAssignableFrom(t))) { AddComponent(type); }
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -178,8 +173,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public Vector3 localPosition { get => localPos; set => localPos = value; }

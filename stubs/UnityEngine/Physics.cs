@@ -63,7 +63,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; }
-        public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
         internal Collision(Collider collider) { this.collider = collider; }
     }
@@ -71,9 +70,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
-        public Transform transform => collider?.transform;
     }
 
     public static class Physics
@@ -154,7 +151,7 @@ namespace UnityEngine
                 if (t.HasValue && t.Value <= nearest)
                 {
                     nearest = t.Value;
-                    hitInfo = new RaycastHit { point = origin + d * t.Value, distance = t.Value, collider = c };
+                    hitInfo = new RaycastHit { point = origin + d * t.Value, collider = c };
                 }
             }
             return hitInfo.collider != null;

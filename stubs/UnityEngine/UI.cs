@@ -1,6 +1,4 @@
 // Stand-in for Unity's UI (UnityEngine.UI): state only, no rendering.
-using UnityEngine.Events;
-
 namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
@@ -23,10 +21,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable
-    {
-        public UnityEvent onClick = new UnityEvent();
-    }
+    public class Button : Selectable { }
 
     public class Toggle : Selectable
     {
