@@ -265,7 +265,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly) { continue; }
+                    if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.IsInitOnly) { continue; }
                     object value = field.GetValue(target);
                     object filled = SerializedValue(field.FieldType, value, depth);
                     if (!ReferenceEquals(filled, value)) { field.SetValue(target, filled); }
