@@ -268,7 +268,8 @@ namespace UnityEngine
                     if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || field.IsInitOnly) { continue; }
                     object value = field.GetValue(target);
                     object filled = SerializedValue(field.FieldType, value, depth);
-                    if (!ReferenceEquals(filled, value)) { field.SetValue(target, filled); }
+                    // A struct is filled in its boxed copy, so it is always written back.
+                    if (!ReferenceEquals(filled, value) || field.FieldType.IsValueType) { field.SetValue(target, filled); }
                 }
             }
         }

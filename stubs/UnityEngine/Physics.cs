@@ -79,14 +79,14 @@ namespace UnityEngine
 
         internal static void Clear() => contacts.Clear();
 
-        static IEnumerable<Collider> Live(int layerMask) =>
+        static List<Collider> Live(int layerMask) =>
             Engine.components.OfType<Collider>().Where(c => c.live && (layerMask & (1 << c.gameObject.layer)) != 0).ToList();
 
         /// <summary>Sends enter messages for pairs that began to overlap and exit messages for pairs that stopped; a
         /// collider that is disabled or inactive drops out with no message.</summary>
         internal static void Simulate()
         {
-            List<Collider> live = Live(~0).ToList();
+            List<Collider> live = Live(~0);
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
             {
@@ -163,8 +163,9 @@ namespace UnityEngine
             {
                 Vector3 oc = o - b.center;
                 float half = Vector3.Dot(oc, d), c = oc.sqrMagnitude - b.radius * b.radius, disc = half * half - c;
-                if (c <= 0f || disc < 0f || -half - Mathf.Pow(disc, 0.5f) < 0f) { return null; }
-                return -half - Mathf.Pow(disc, 0.5f);
+                if (c <= 0f || disc < 0f) { return null; }
+                float t = -half - Mathf.Pow(disc, 0.5f);
+                return t < 0f ? null : t;
             }
 
             float[] origin = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z }, min = { b.min.x, b.min.y, b.min.z }, max = { b.max.x, b.max.y, b.max.z };
