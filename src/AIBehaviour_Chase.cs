@@ -200,8 +200,7 @@ public class AIBehaviour_Chase : AIBehaviour {
 
         ShowDebugLog(name + " stopped chasing.", LogType.Message);
 
-        // With delayAfterForget 0 the special behaviour is never restarted from here.
-        if(delayAfterForget > 0.0f) {
+        if(delayAfterForget >= 0.0f) {
         	currentDelayAfterForgetTimer = Time.time + delayAfterForget;
         	delayingAfterForgetting = true;
         }

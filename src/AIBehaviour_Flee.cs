@@ -61,8 +61,8 @@ public class AIBehaviour_Flee : AIBehaviour {
 
     /// <summary>
     /// Rays go along the flee direction, forward, pairs to each side, then backward. The first
-    /// recorded point at least wallCheckDistance away wins; otherwise the point furthest from the
-    /// chaser.
+    /// recorded point at least wallCheckDistance away, less wallCheckErrorMargin for rounding, wins;
+    /// otherwise the point furthest from the chaser.
     /// </summary>
     protected Vector3 CalculateFleePoint(Vector3 fleeFrom)
     {
@@ -103,7 +103,7 @@ public class AIBehaviour_Flee : AIBehaviour {
         Vector3 fleePoint = CurrentFurthestWallCheck(fleeFrom);
         foreach (Vector3 wallCheck in WallChecks)
         {
-            if (Vector3.Distance(aiPos, wallCheck) >= wallCheckDistance)
+            if (Vector3.Distance(aiPos, wallCheck) >= wallCheckDistance - wallCheckErrorMargin)
             {
                 fleePoint = wallCheck;
                 break;

@@ -175,8 +175,8 @@ public class AIBehaviour_Hide : AIBehaviour {
 	protected virtual void OnHidingSpotReached() {
 		ShowDebugLog(name + " reached a hiding spot", LogType.Message);
 
-        // Only more than one visible target sends the AI to another spot.
-        if (los.visibleTargets.Count > 1)
+        // Any visible target sends the AI to another spot.
+        if (los.visibleTargets.Count > 0)
         {
             ShowDebugLog(name + " still has visible targets! Running to new hiding spot...", LogType.Message);
             RunToRandomHidingSpot();
@@ -231,7 +231,9 @@ public class AIBehaviour_Hide : AIBehaviour {
 
 	protected virtual IEnumerator WaitUntilHidingSpotReached(Vector3 hidingSpot) {
 		currentBorkenLoopTimer = Time.time + borkenLoopBreakoutTime;
-		// Arrival means within stoppingDistance plus 0.5, checked every 0.1 seconds.
+		// Arrival means within stoppingDistance plus 0.5, checked every 0.1 seconds from the first
+		// wait on, so a run to the spot the AI stands at does not re-enter OnHidingSpotReached at once.
+		yield return new WaitForSeconds(0.1f);
 		while(Vector3.Distance(transform.position, hidingSpot) > navigator.agent.stoppingDistance+0.5f && Time.time < currentBorkenLoopTimer) {
 			yield return new WaitForSeconds(0.1f);
 		}

@@ -51,6 +51,7 @@ public class AINavigation : MonoBehaviour {
 
         if(moveTarget == null) {
             moveTarget = new GameObject(name + " Move Target").transform;
+            moveTarget.position = transform.position;
         }
     }
 

@@ -67,6 +67,7 @@ public class BonkQuestTracker : MonoBehaviour
         }
 
         allTargetsEliminatedFeedback?.PlayFeedbacks();
+        OnAllTargetsEliminated.Invoke();
         StartCoroutine(FadeInWinUI());
 
     }

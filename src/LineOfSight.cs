@@ -46,7 +46,7 @@ public class LineOfSight : MonoBehaviour {
             Transform target = targetCollider.transform;
             Vector3 directionToTarget = (target.position - transform.position).normalized;
 
-            if(Vector3.Angle(transform.forward, directionToTarget) < viewAngle / 2) {
+            if(Vector3.Angle(transform.forward, directionToTarget) <= viewAngle / 2) {
                 float distanceToTarget = Vector3.Distance(transform.position, target.position);
 
                 if(!Physics.Raycast(transform.position, directionToTarget, distanceToTarget, obstacleMask)) {

@@ -37,11 +37,11 @@ public class AITests : HostTest
     }
 
     /// <summary>An AI as a scene joins it: agent, line of sight, navigation with a path, one behaviour, an animator.</summary>
-    static T MakeAI<T>(Path path, float viewAngle, params object[] fields) where T : AIBehaviour => MakeAI<T>(path, viewAngle, false, fields);
+    static T MakeAI<T>(Path path, float viewAngle, params object[] fields) where T : AIBehaviour => MakeAI<T>(path, viewAngle, false, default, fields);
 
-    static T MakeAI<T>(Path path, float viewAngle, bool mace, params object[] fields) where T : AIBehaviour
+    static T MakeAI<T>(Path path, float viewAngle, bool mace, Vector3 position, params object[] fields) where T : AIBehaviour
     {
-        GameObject go = Host.Build("AI");
+        GameObject go = Host.Build("AI", position);
         Host.Add<NavMeshAgent>(go, "speed", 4f);
         Host.Add<LineOfSight>(go, "targetMask", 1 << TargetLayer, "obstacleMask", 1 << WallLayer, "viewAngle", viewAngle);
         Host.Add<AINavigation>(go, "path", path);
@@ -107,12 +107,12 @@ public class AITests : HostTest
         Transform near = Target(new Vector3(1, 0, 4)), far = Target(new Vector3(-2, 0, 8));
         Target(new Vector3(5, 0, 2));    // outside the angle
         Target(new Vector3(0, 0, 12));   // outside the radius
-        Target(new Vector3(0, 0, -3));   // behind
+        Transform behind = Target(new Vector3(0, 0, -3));
         Transform hidden = Target(new Vector3(3, 0, 6));
         Wall(new Vector3(2, 0, 4), new Vector3(1, 2, 1));
 
         Host.Run(0.25f);
-        Assert.Equal(new[] { near, far }, los.visibleTargets);
+        Assert.True(los.visibleTargets.Count == 2 && los.visibleTargets[0] == near && los.visibleTargets[1] == far);
         Assert.Same(near, los.ClosestTarget());
         Assert.Equal(1, acquired);
         Host.Run(0.2f);
@@ -123,6 +123,9 @@ public class AITests : HostTest
         Assert.Empty(los.visibleTargets);
         Assert.Null(los.ClosestTarget());
         Assert.Equal(2, acquired);
+        los.viewAngle = 360;
+        Host.Run(0.2f);
+        Assert.True(los.visibleTargets.Contains(behind));
     }
 
     [Fact]
@@ -172,11 +175,22 @@ public class AITests : HostTest
     }
 
     [Fact]
+    public void ChaseWithNoDelayAfterForgetPatrolsAgainAtOnce()
+    {
+        Transform player = Target(new Vector3(0, 0, 6));
+        var ai = MakeAI<AIBehaviour_Chase>(MakePath(new Vector3(0, 0, 20)), 90, "forgetTargetTime", 0.5f, "delayAfterForget", 0f);
+        Host.Run(0.3f);
+        player.position = new Vector3(50, 0, 0);
+        Host.Run(0.6f);
+        Assert.Equal(new Vector3(0, 0, 20), ai.GetComponent<NavMeshAgent>().destination);
+    }
+
+    [Fact]
     public void FleeMacesRunsAwayCallsThePoliceOnceAndCalmsDown()
     {
         PoliceManager police = MakePolice();
         Transform player = Target(new Vector3(0, 0, 4));
-        var ai = MakeAI<AIBehaviour_Flee>(MakePath(new Vector3(0, 0, 3)), 90, true, "fleeingSpeed", 8f, "fleeingSafeDistance", 5f,
+        var ai = MakeAI<AIBehaviour_Flee>(MakePath(new Vector3(0, 0, 3)), 90, true, default, "fleeingSpeed", 8f, "fleeingSafeDistance", 5f,
             "fleeingSafeTime", 2f, "fleeTimeBeforeCall", 1);
         NavMeshAgent agent = ai.GetComponent<NavMeshAgent>();
         Animator animator = ai.GetComponentInChildren<Animator>();
@@ -199,6 +213,15 @@ public class AITests : HostTest
         Assert.True(timer.activeSelf);
         police.CancelPoliceCall(ai.gameObject);
         Assert.False(timer.activeSelf);
+    }
+
+    [Fact]
+    public void FleeFirstStepGoesStraightAwayFromThePlayer()
+    {
+        Target(new Vector3(8, 0, 1));
+        var ai = MakeAI<AIBehaviour_Flee>(null, 180, false, new Vector3(10, 0, 0), "fleeingSafeDistance", 5f);
+        Host.Run(0.3f);
+        Assert.InRange(Vector3.Angle(ai.transform.position - new Vector3(10, 0, 0), new Vector3(2, 0, -1)), 0f, 1f);
     }
 
     [Theory]
@@ -248,7 +271,7 @@ public class AITests : HostTest
     }
 
     [Fact]
-    public void HideKeepsBothSpotsAndCallsOnTheSecondHide()
+    public void HideKeepsBothSpotsAndCountsNoHideInView()
     {
         PoliceManager police = MakePolice();
         GameObject timer = police.GetComponentInChildren<TMPro.TextMeshProUGUI>(true).gameObject;
@@ -256,14 +279,15 @@ public class AITests : HostTest
         a.position = new Vector3(-4, 0, 0);
         b.position = new Vector3(4, 0, 0);
         Transform player = Target(new Vector3(-5, 0, 1));
-        var ai = MakeAI<AIBehaviour_Hide>(null, 360, "hidingSpots", new[] { a, b }, "hidesBeforeCall", 2);
+        var ai = MakeAI<AIBehaviour_Hide>(null, 360, "hidingSpots", new[] { a, b }, "hidesBeforeCall", 1);
 
         for (int i = 0; i < 100 && Vector3.Distance(ai.transform.position, b.position) > 1f; i++) { Host.Step(); }
         player.position = new Vector3(5, 0, 1);
-        Host.Run(0.3f);
-        Assert.False(timer.activeSelf);
         Host.Run(1.5f);
         Assert.True(Vector3.Distance(ai.transform.position, a.position) < 0.6f);
+        Assert.False(timer.activeSelf);
+        player.position = new Vector3(50, 0, 50);
+        Host.Run(0.5f);
         Assert.True(timer.activeSelf);
     }
 

@@ -79,6 +79,8 @@ public class BonkTests : HostTest
     public void EliminatingEveryQuestNPCWinsTheContract()
     {
         var level = new BonkLevel();
+        int won = 0;
+        level.tracker.OnAllTargetsEliminated.AddListener(() => won++);
         level.police.CallThePolice(level.npc.gameObject);
         level.Swing();
         Assert.Same(level.npc, level.hand.heldNPC);
@@ -87,6 +89,7 @@ public class BonkTests : HostTest
         Assert.False(level.police.gameObject.activeSelf);
         Assert.False(level.player.enabled);
         Assert.Equal(1, level.winFeedback.playCount);
+        Assert.Equal(1, won);
         Host.Run(2f);
         Assert.True(level.winUI.gameObject.activeSelf && level.winUI.alpha > 0.9f);
         Assert.True(Cursor.visible);
