@@ -133,7 +133,7 @@ public class AITests : HostTest
     {
         var blocks = new List<string>();
         AudioSource loop = Make<AudioSource>("Loop"), sfx = Make<AudioSource>("Sfx");
-        AudioClip spotted = AudioClip.Create("spotted", 10, 1, 10, false), chasing = AudioClip.Create("chasing", 10, 1, 10, false), calm = AudioClip.Create("calm", 10, 1, 10, false);
+        AudioClip spotted = Clip("spotted"), chasing = Clip("chasing"), calm = Clip("calm");
         Transform player = Target(new Vector3(0, 0, 6));
         var ai = MakeAI<AIBehaviour_Chase>(MakePath(new Vector3(0, 0, 20)), 90, "delayOnTargetSpotted", 0.5f, "forgetTargetTime", 1f,
             "delayAfterForget", 1f, "agentSpeedOverride", 6f, "animationOnTargetSpotted", true, "loopSource", loop, "sfxSource", sfx,

@@ -9,8 +9,6 @@ using Xunit;
 
 public class ComponentTests : HostTest
 {
-    static AudioClip Clip(string name) => AudioClip.Create(name, 10, 1, 10, false);
-
     [Fact]
     public void SceneLoadsBehindTheLoadingScreenAndTheManagerPersists()
     {

@@ -24,6 +24,8 @@ public abstract class HostTest
         return component;
     }
 
+    protected static AudioClip Clip(string name) => AudioClip.Create(name, 10, 1, 10, false);
+
     /// <summary>A Fungus block whose commands write its name to the log.</summary>
     protected static BlockReference Block(List<string> log, string name)
     {

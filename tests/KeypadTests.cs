@@ -17,8 +17,7 @@ public class KeypadTests : HostTest
     readonly GameObject keypadUI, crosshair;
     readonly Animator animatorUI, animator3D;
     readonly CanvasGroup fade;
-    readonly AudioClip invalid = AudioClip.Create("invalid", 10, 1, 10, false), success = AudioClip.Create("success", 10, 1, 10, false),
-        backspace = AudioClip.Create("backspace", 10, 1, 10, false), knife = AudioClip.Create("knife", 10, 1, 10, false);
+    readonly AudioClip invalid = Clip("invalid"), success = Clip("success"), backspace = Clip("backspace"), knife = Clip("knife");
 
     /// <summary>The keypad room: a player, five code notes with gallery buttons, the code generator and the keypad.</summary>
     public KeypadTests()
