@@ -25,7 +25,9 @@ public class LoadSceneManager : MonoBehaviour
     {
         if (Instance != null && Instance != this)
         {
-            Destroy(this);
+            // A duplicate goes with its GameObject, so no second loading screen is kept.
+            Destroy(gameObject);
+            return;
         }
         else
         {

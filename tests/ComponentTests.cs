@@ -41,6 +41,14 @@ public class ComponentTests : HostTest
         Assert.True(sky == null);
         Assert.Same(manager, LoadSceneManager.Instance);
         Assert.False(manager == null);
+
+        GameObject duplicate = Host.Build("Scene Loader");
+        Host.Add<CanvasGroup>(Host.Build("Loading Screen", default, duplicate.transform));
+        Host.Add<LoadSceneManager>(duplicate);
+        duplicate.SetActive(true);
+        Host.Step();
+        Assert.True(duplicate == null);
+        Assert.Same(manager, LoadSceneManager.Instance);
     }
 
     [Fact]
