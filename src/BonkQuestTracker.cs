@@ -106,6 +106,7 @@ public class BonkQuestTracker : MonoBehaviour
             progress += fadeSpeed * Time.deltaTime;
             yield return null;
         }
+        winUI.alpha = 1;
 
         Cursor.visible = true;
         Cursor.lockState = CursorLockMode.None;

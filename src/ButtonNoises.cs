@@ -21,13 +21,13 @@ public class ButtonNoises : MonoBehaviour
     public void ButtonHover()
     {
 
-        buttonClickSound.PlayOneShot(hover);
+        buttonHoverSound.PlayOneShot(hover);
     }
 
 
     public void ButtonClick()
     {
 
-        buttonHoverSound.PlayOneShot(click);
+        buttonClickSound.PlayOneShot(click);
     }
 }

@@ -10,10 +10,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class KillPlayer : MonoBehaviour
 {
-    /// <summary>
-    /// Zero still counts as non-negative, but then the turn never moves past its start.
-    /// </summary>
-    [Tooltip("If non-negative, rotates the player's camera to face the killer")]
+    [Tooltip("If positive, rotates the player's camera to face the killer")]
     [SerializeField]
     protected float rotateCameraSpeed = 2f;
 
@@ -96,7 +93,7 @@ public class KillPlayer : MonoBehaviour
             Cursor.lockState = CursorLockMode.None;
             playerController.fps_Rigidbody.velocity = Vector3.zero;
 
-            if (rotateCameraSpeed >= 0f)
+            if (rotateCameraSpeed > 0f)
                 StartCoroutine(CamLookAtPoint(playerController.playerCamera.transform));
         }
 

@@ -126,6 +126,7 @@ public class PoliceManager : MonoBehaviour
             progress += fadeSpeed * Time.deltaTime;
             yield return null;
         }
+        policeUI.alpha = 1;
 
         // The cursor is freed only after the fade loop ends.
         Cursor.visible = true;
