@@ -80,21 +80,21 @@ public class AIBehaviour_Flee : AIBehaviour {
         // Look left and right in even increments, building a list of raycast points
         for (int i = 0; i < maxWallCheckAngle / wallCheckAngle; i++)
         {
-            // Left check (positive index indicates left)
-            Vector3 leftFleePoint = aiPos + transform.forward * wallCheckDistance;
-            leftFleePoint.y = aiPos.y;
-            Vector3 leftFleePointRotation = Vector3.up * (i + 1) * wallCheckAngle;
-            leftFleePoint = RotatePointAroundPivot(leftFleePoint, aiPos, leftFleePointRotation);
-            Vector3 leftRaycastDirection = (leftFleePoint - aiPos).normalized;
-            WallCheckRaycast(aiPos, leftRaycastDirection, Mathf.Infinity, Color.yellow, true);
-
-            // Right check (negative index indicates right)
+            // Right check (a positive yaw turns right)
             Vector3 rightFleePoint = aiPos + transform.forward * wallCheckDistance;
             rightFleePoint.y = aiPos.y;
-            Vector3 rightFleePointRotation = Vector3.up * (i + 1) * -wallCheckAngle;
+            Vector3 rightFleePointRotation = Vector3.up * (i + 1) * wallCheckAngle;
             rightFleePoint = RotatePointAroundPivot(rightFleePoint, aiPos, rightFleePointRotation);
             Vector3 rightRaycastDirection = (rightFleePoint - aiPos).normalized;
             WallCheckRaycast(aiPos, rightRaycastDirection, Mathf.Infinity, Color.yellow, true);
+
+            // Left check (a negative yaw turns left)
+            Vector3 leftFleePoint = aiPos + transform.forward * wallCheckDistance;
+            leftFleePoint.y = aiPos.y;
+            Vector3 leftFleePointRotation = Vector3.up * (i + 1) * -wallCheckAngle;
+            leftFleePoint = RotatePointAroundPivot(leftFleePoint, aiPos, leftFleePointRotation);
+            Vector3 leftRaycastDirection = (leftFleePoint - aiPos).normalized;
+            WallCheckRaycast(aiPos, leftRaycastDirection, Mathf.Infinity, Color.yellow, true);
         }
 
         WallCheckRaycast(aiPos, -transform.forward, Mathf.Infinity, Color.blue, true);
