@@ -138,18 +138,18 @@ public class AIBehaviour_Hide : AIBehaviour {
         
         // Finds the spot nearest the target and removes it while picking, so a single-spot list
         // always uses that one spot.
-        Transform furthestHidingSpot = hidingSpots[0];
+        Transform nearestHidingSpot = hidingSpots[0];
 
         if(hidingSpots.Count > 1) {
             foreach (Transform spot in hidingSpots)
             {
-                if (Vector3.Distance(spot.position, targetToFleeFrom.position) < Vector3.Distance(furthestHidingSpot.position, targetToFleeFrom.position))
+                if (Vector3.Distance(spot.position, targetToFleeFrom.position) < Vector3.Distance(nearestHidingSpot.position, targetToFleeFrom.position))
                 {
-                    furthestHidingSpot = spot;
+                    nearestHidingSpot = spot;
                 }
             }
-            ShowDebugLog("Excluding " + furthestHidingSpot + " from " + name + " 's hidingSpots list.", LogType.Message);
-            hidingSpots.Remove(furthestHidingSpot);
+            ShowDebugLog("Excluding " + nearestHidingSpot + " from " + name + " 's hidingSpots list.", LogType.Message);
+            hidingSpots.Remove(nearestHidingSpot);
 	   }
         
 
@@ -160,16 +160,15 @@ public class AIBehaviour_Hide : AIBehaviour {
         ShowDebugLog(name + " navigating to " + randomHidingSpot + ".", LogType.Message);
 
         // Restores the removed spot, placing it at the list end.
-        if (!hidingSpots.Contains(furthestHidingSpot)) {
-            hidingSpots.Add(furthestHidingSpot);
+        if (!hidingSpots.Contains(nearestHidingSpot)) {
+            hidingSpots.Add(nearestHidingSpot);
         }
 
         navigator.agent.speed = fleeingSpeed;
 
         SetAudioLoop(fleeingLoop);
 
-        IEnumerator waitRoutine = WaitUntilHidingSpotReached(randomHidingSpot.position);
-        RunCoroutine(ref currentWaitUntilHidingSpotReached, waitRoutine);
+        RunCoroutine(ref currentWaitUntilHidingSpotReached, WaitUntilHidingSpotReached(randomHidingSpot.position));
 	}
 
 	protected virtual void OnHidingSpotReached() {
@@ -200,8 +199,7 @@ public class AIBehaviour_Hide : AIBehaviour {
 			}
 		}
 
-		IEnumerator hideRoutine = HideAndWatch(Random.Range(hideTimeMinMax.x, hideTimeMinMax.y));
-		RunCoroutine(ref currentHideAndWatch, hideRoutine);
+		RunCoroutine(ref currentHideAndWatch, HideAndWatch(Random.Range(hideTimeMinMax.x, hideTimeMinMax.y)));
 	}
 
 	protected virtual void MakeTheCall() {

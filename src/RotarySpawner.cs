@@ -46,9 +46,9 @@ public class RotarySpawner : MonoBehaviour
 
     void Spawn(Vector3 position, string name)
     {
-        Transform newspawner = Instantiate(thing, transform);
-        newspawner.name = name;
-        newspawner.position = position;
+        Transform spawnedThing = Instantiate(thing, transform);
+        spawnedThing.name = name;
+        spawnedThing.position = position;
     }
 
     protected Vector3 RotatePointAroundPivot(Vector3 point, Vector3 pivot, Vector3 angles)
