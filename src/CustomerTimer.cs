@@ -60,8 +60,7 @@ public class CustomerTimer : MonoBehaviour
             {
                 sliderImage.sprite = customerMood[2];
             }
-            float newValue = 1 - (timeGone / customerTime);
-            timerSlider.value = newValue;            
+            timerSlider.value = 1 - (timeGone / customerTime);
             timeGone += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }

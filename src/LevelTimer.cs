@@ -34,8 +34,7 @@ public class LevelTimer : MonoBehaviour
         {
             // The slider shows the fraction of time left. For example, 30 of 120 seconds gone
             // shows 0.75.
-            float newValue = 1 - (timeGone / levelLength);
-            timerSlider.value = newValue;
+            timerSlider.value = 1 - (timeGone / levelLength);
             timeGone += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
